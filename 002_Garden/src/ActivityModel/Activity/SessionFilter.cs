@@ -1,0 +1,9 @@
+namespace ActivityModel.Activity
+{
+    public class SessionFilter
+    {
+        public int SessionID { get; set; }
+
+        public int ActivityID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ActivityModel.Enum
+{
+    public enum ImageUseTypeEnum
+    {
+        WebImage=1,
+        EmailImage=2
+    }
+}
