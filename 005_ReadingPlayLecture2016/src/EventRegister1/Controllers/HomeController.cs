@@ -11,6 +11,7 @@ using ActivityModel.Base;
 using ActivityService;
 using Elmah;
 using EventRegister1.Utility;
+using MemberService = Activity.Service.MemberService;
 
 namespace EventRegister1.Controllers
 {

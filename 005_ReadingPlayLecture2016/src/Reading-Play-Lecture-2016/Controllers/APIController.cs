@@ -1,4 +1,3 @@
-using HYHelper2017;
 
 using System;
 using System.Web;

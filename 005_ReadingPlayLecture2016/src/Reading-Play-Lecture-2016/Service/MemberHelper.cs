@@ -90,7 +90,7 @@ namespace Activity.Service
                     break;
             }
 
-            result = HYHelper2017.StringHelper.decrypt(result, ConfigurationManager.AppSettings["EncryptPwd"]).Item2;
+            result = JalveRen.String.NorviNoEncryptor.Decrypt(result, ConfigurationManager.AppSettings["EncryptPwd"]).Item2;
 
 
             return result;

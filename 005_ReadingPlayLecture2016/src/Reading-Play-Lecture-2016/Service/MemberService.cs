@@ -1,5 +1,5 @@
 using System.Data.Entity;
-using System.Data.SqlClient;
+using System.Data.SQLite;
 using System.Linq;
 using  Activity.Models;
 namespace Activity.Service
@@ -19,7 +19,7 @@ namespace Activity.Service
                                 from HS_MemberProfile where memberid = @memberid";
 
                 return db.Database.SqlQuery<MemberProfile>(sql,
-                    new[] { new SqlParameter("memberid", memberid) })
+                    new[] { new SQLiteParameter("memberid", memberid) })
                     .FirstOrDefault();
             }
         }

@@ -31,7 +31,7 @@ namespace ActivityModel.Member
 
         public bool? IsPregnancy { get; set; }
 
-        [Column(TypeName = "smalldatetime")]
+        [Column(TypeName = "datetime")]
         public DateTime? DueDate { get; set; }
 
         public int? Sort { get; set; }

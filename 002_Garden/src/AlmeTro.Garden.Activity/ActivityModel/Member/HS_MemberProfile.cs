@@ -4,6 +4,7 @@ namespace ActivityModel.Member
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
 
+    [Table("HS_MemberProfile")]
     public class HS_MemberProfile
     {
         [Key]

@@ -1,0 +1,8 @@
+namespace EventRegister1.Utility
+{
+    public enum ImageUseType
+    {
+        ListPage = 1,
+        DetalPage = 2
+    }
+}

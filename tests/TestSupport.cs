@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Text;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using ActivityModel.Activity;
+using ActivityEntity = ActivityModel.Activity.Activity;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>A fresh database from 002_Garden/schema.sql for each test, in a folder of its own.</summary>
+    public abstract class DatabaseTest
+    {
+        protected readonly string Folder;
+
+        protected DatabaseTest()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "activity-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            AppDomain.CurrentDomain.SetData("DataDirectory", Folder + Path.DirectorySeparatorChar);
+            Execute(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")));
+        }
+
+        protected void Execute(string sql, params object[] values)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(Folder, "test.db") + ";BinaryGUID=True"))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = sql;
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        protected void AddMember(int memberID, string userName, string email, string mobilePhone = "0912345678")
+        {
+            Execute("insert into HS_MemberProfile (MemberID, UserName, NickName, PrimaryEmail, SecondaryEmail, HomePhone, MobilePhone, Address, CreatedDate) values (@p0, @p1, @p2, @p3, @p3, '02-1234', @p4, '台北市', '2024-01-01 00:00:00')",
+                memberID, userName, userName + "暱稱", email, mobilePhone);
+        }
+
+        /// <summary>The member site's "profile" cookie: each value encrypted with NorviNoEncryptor and the sites' EncryptPwd.</summary>
+        protected static string ProfileCookie(int memberID, string userName, string email)
+        {
+            Func<string, string> encrypt = text => JalveRen.String.NorviNoEncryptor.Encrypt(text, "test-password");
+            return "profile=uid=" + encrypt("account" + memberID) + "&mid=" + encrypt(memberID.ToString()) + "&uname=" + encrypt(userName)
+                + "&unick=" + encrypt(userName + "暱稱") + "&em=" + encrypt(email) + "&sem=" + encrypt(email);
+        }
+
+        /// <summary>An activity with one session per limit, open for registration now.</summary>
+        protected ActivityEntity AddActivity(string hrefName, int activityTypes = 1, params int[] limits)
+        {
+            var activity = new ActivityEntity { ActivityName = "活動" + hrefName, ActivityHrefName = hrefName, Description = "說明", Organizer = "主辦", IsShow = true, ActivityTypes = activityTypes };
+            foreach (var limit in limits.Length == 0 ? new[] { 10 } : limits)
+                activity.Session.Add(new Session { SessionName = "場次" + limit, Time = "10:00", Place = "台北", RegStartDate = DateTime.Now.AddDays(-1), RegEndDate = DateTime.Now.AddDays(1), IsShow = true, IsSendMail = activityTypes == 1, MailSubject = "報名完成", MailContent = "<p>{0} 您好，序號 {1}</p>", Limit = limit });
+            Assert.True(new ActivityService.ActivityService().CreateActivity(activity).IsSuccessful);
+            return activity;
+        }
+    }
+
+    /// <summary>Runs a controller's action in a request of its own: HttpContext.Current, cookies, output and Server.MapPath.</summary>
+    public class TestRequest : HttpWorkerRequest
+    {
+        private readonly string query, cookie;
+        public readonly MemoryStream Output = new MemoryStream();
+
+        public TestRequest(string query = "", string cookie = null)
+        {
+            this.query = query;
+            this.cookie = cookie;
+        }
+
+        public static TestRequest Start(Controller controller, string folder, string query = "", string cookie = null)
+        {
+            AppDomain.CurrentDomain.SetData(".appPath", folder + Path.DirectorySeparatorChar);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            var request = new TestRequest(query, cookie);
+            HttpContext.Current = new HttpContext(request);
+            controller.ControllerContext = new ControllerContext(new Context(HttpContext.Current, folder), new RouteData(), controller);
+            return request;
+        }
+
+        public override string GetUriPath() { return "/"; }
+        public override string GetFilePath() { return "/"; }
+        public override string GetAppPath() { return "/"; }
+        public override string GetQueryString() { return query; }
+        public override string GetRawUrl() { return "/?" + query; }
+        public override string GetHttpVerbName() { return "POST"; }
+        public override string GetHttpVersion() { return "HTTP/1.1"; }
+        public override string GetRemoteAddress() { return "127.0.0.1"; }
+        public override int GetRemotePort() { return 50000; }
+        public override string GetLocalAddress() { return "127.0.0.1"; }
+        public override int GetLocalPort() { return 80; }
+        public override string GetKnownRequestHeader(int index) { return index == HeaderCookie ? cookie : null; }
+        public override void SendStatus(int statusCode, string statusDescription) { }
+        public override void SendKnownResponseHeader(int index, string value) { }
+        public override void SendUnknownResponseHeader(string name, string value) { }
+        public override void SendResponseFromMemory(byte[] data, int length) { Output.Write(data, 0, length); }
+        public override void SendResponseFromFile(string filename, long offset, long length) { }
+        public override void SendResponseFromFile(IntPtr handle, long offset, long length) { }
+        public override void FlushResponse(bool finalFlush) { }
+        public override void EndOfRequest() { }
+
+        private class Context : HttpContextWrapper
+        {
+            private readonly string folder;
+            public Context(HttpContext context, string folder) : base(context) { this.folder = folder; }
+            public override HttpServerUtilityBase Server { get { return new Server(folder); } }
+        }
+
+        private class Server : HttpServerUtilityBase
+        {
+            private readonly string folder;
+            public Server(string folder) { this.folder = folder; }
+            public override string MapPath(string path) { return Path.Combine(folder, path.TrimStart('~', '/')); }
+        }
+    }
+
+    public class TestFile : HttpPostedFileBase
+    {
+        private readonly string name;
+        private readonly byte[] content;
+        public TestFile(string name, string content) { this.name = name; this.content = Encoding.UTF8.GetBytes(content); }
+        public override string FileName { get { return name; } }
+        public override int ContentLength { get { return content.Length; } }
+        public override Stream InputStream { get { return new MemoryStream(content); } }
+        public override void SaveAs(string filename) { File.WriteAllBytes(filename, content); }
+    }
+
+    public static class Json
+    {
+        /// <summary>A property of an action's JSON data (anonymous objects included).</summary>
+        public static object Get(ActionResult result, string name)
+        {
+            var data = ((JsonResult)result).Data;
+            return data.GetType().GetProperty(name).GetValue(data);
+        }
+    }
+}
