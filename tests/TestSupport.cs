@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Web;
 using System.Web.Mvc;
@@ -69,20 +71,27 @@ namespace Tests
     public class TestRequest : HttpWorkerRequest
     {
         private readonly string query, cookie;
+        private readonly byte[] form;
         public readonly MemoryStream Output = new MemoryStream();
+        private static readonly FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+        private static readonly object appConfig = ConfigurationManager.AppSettings != null ? configSystem.GetValue(null) : null;
 
-        public TestRequest(string query = "", string cookie = null)
+        public TestRequest(string query, string cookie, string form)
         {
             this.query = query;
             this.cookie = cookie;
+            this.form = form == null ? null : Encoding.UTF8.GetBytes(form);
         }
 
-        public static TestRequest Start(Controller controller, string folder, string query = "", string cookie = null)
+        /// <summary>Starts a request for the controller; a form (url-encoded) makes it a POST with that body.</summary>
+        public static TestRequest Start(Controller controller, string folder, string query = "", string cookie = null, string form = null)
         {
-            AppDomain.CurrentDomain.SetData(".appPath", folder + Path.DirectorySeparatorChar);
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            var request = new TestRequest(query, cookie);
+            var request = new TestRequest(query, cookie, form);
             HttpContext.Current = new HttpContext(request);
+            // System.Web puts its own configuration system in place, which finds no Web.config here: the test's App.config stays in use
+            configSystem.SetValue(null, appConfig);
             controller.ControllerContext = new ControllerContext(new Context(HttpContext.Current, folder), new RouteData(), controller);
             return request;
         }
@@ -92,13 +101,29 @@ namespace Tests
         public override string GetAppPath() { return "/"; }
         public override string GetQueryString() { return query; }
         public override string GetRawUrl() { return "/?" + query; }
-        public override string GetHttpVerbName() { return "POST"; }
+        public override string GetHttpVerbName() { return form == null ? "GET" : "POST"; }
         public override string GetHttpVersion() { return "HTTP/1.1"; }
         public override string GetRemoteAddress() { return "127.0.0.1"; }
         public override int GetRemotePort() { return 50000; }
         public override string GetLocalAddress() { return "127.0.0.1"; }
         public override int GetLocalPort() { return 80; }
-        public override string GetKnownRequestHeader(int index) { return index == HeaderCookie ? cookie : null; }
+        public override string GetKnownRequestHeader(int index)
+        {
+            if (index == HeaderCookie) return cookie;
+            if (index == HeaderContentType && form != null) return "application/x-www-form-urlencoded";
+            if (index == HeaderContentLength && form != null) return form.Length.ToString();
+            return null;
+        }
+        public override byte[] GetPreloadedEntityBody() { return form; }
+        public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+
+        /// <summary>Runs the action as MVC selects and binds it, and returns what it wrote.</summary>
+        public static string Invoke(Controller controller, string action)
+        {
+            Assert.True(controller.ActionInvoker.InvokeAction(controller.ControllerContext, action));
+            HttpContext.Current.Response.Flush();
+            return Encoding.UTF8.GetString(((TestRequest)((IServiceProvider)HttpContext.Current).GetService(typeof(HttpWorkerRequest))).Output.ToArray());
+        }
         public override void SendStatus(int statusCode, string statusDescription) { }
         public override void SendKnownResponseHeader(int index, string value) { }
         public override void SendUnknownResponseHeader(string name, string value) { }

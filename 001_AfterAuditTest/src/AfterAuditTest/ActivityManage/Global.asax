@@ -1,0 +1,1 @@
+<%@ Application Inherits="ActivityManage.MvcApplication" Language="C#" %>
