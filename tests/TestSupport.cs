@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data.SQLite;
+using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -64,6 +67,32 @@ namespace Tests
                 activity.Session.Add(new Session { SessionName = "場次" + limit, Time = "10:00", Place = "台北", RegStartDate = DateTime.Now.AddDays(-1), RegEndDate = DateTime.Now.AddDays(1), IsShow = true, IsSendMail = activityTypes == 1, MailSubject = "報名完成", MailContent = "<p>{0} 您好，序號 {1}</p>", Limit = limit });
             Assert.True(new ActivityService.ActivityService().CreateActivity(activity).IsSuccessful);
             return activity;
+        }
+    }
+
+    /// <summary>An FTP server (python3-pyftpdlib, as the start command runs) on the port that App.config names, into a folder of its own.</summary>
+    public sealed class FtpServer : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "activity-ftp-" + Guid.NewGuid().ToString("N"));
+        private readonly Process process;
+
+        public FtpServer()
+        {
+            Directory.CreateDirectory(Folder);
+            process = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p 2199 -w -u activity -P activity -d " + Folder) { UseShellExecute = false, RedirectStandardError = true });
+            process.ErrorDataReceived += (sender, e) => { };
+            process.BeginErrorReadLine();
+            for (int i = 0; i < 100; i++)
+            {
+                try { new TcpClient("127.0.0.1", 2199).Close(); return; }
+                catch (SocketException) { Thread.Sleep(100); }
+            }
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
         }
     }
 

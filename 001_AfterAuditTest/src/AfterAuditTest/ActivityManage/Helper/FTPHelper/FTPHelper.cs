@@ -27,10 +27,7 @@ namespace ActivityManage.Helper.FTPHelper
                 {
                     stream.Write(content, 0, content.Length);
                 }
-                using (var response = (FtpWebResponse)request.GetResponse())
-                {
-                    result.ResultMessage = response.StatusDescription;
-                }
+                request.GetResponse().Close();
             }
             catch (Exception ex)
             {
