@@ -15,8 +15,8 @@ mkdir -p data/uploads data/nginx/logs "$BACK/App_Data" "$PUBLIC/App_Data"
 
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; wait; exit 0' INT TERM
-/usr/bin/python3 -m smtpd -n -c DebuggingServer 127.0.0.1:25 & pids+=($!)
-/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -w -d data/uploads -u activity -P activity & pids+=($!)
+/usr/bin/python3 -u -m smtpd -n -c DebuggingServer 127.0.0.1:25 & pids+=($!)
+/usr/bin/python3 -u -m pyftpdlib -i 127.0.0.1 -p 2121 -w -d data/uploads -u activity -P activity & pids+=($!)
 fastcgi-mono-server4 /applications=/:"$BACK"/ /socket=tcp:127.0.0.1:9080 & pids+=($!)
 fastcgi-mono-server4 /applications=/:"$PUBLIC"/ /socket=tcp:127.0.0.1:9081 & pids+=($!)
 

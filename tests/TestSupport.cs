@@ -4,6 +4,7 @@ using System.Configuration;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
@@ -96,6 +97,50 @@ namespace Tests
         }
     }
 
+    /// <summary>An SMTP listener on the MailHost that App.config names (127.0.0.1:2525): keeps each mail's recipients and text.</summary>
+    public sealed class SmtpListener : IDisposable
+    {
+        public readonly List<string> Mails = new List<string>();
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 2525);
+
+        public SmtpListener()
+        {
+            listener.Start();
+            new Thread(() =>
+            {
+                try { while (true) using (var client = listener.AcceptTcpClient()) Serve(client.GetStream()); }
+                catch (SocketException) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        private void Serve(Stream stream)
+        {
+            var reader = new StreamReader(stream);
+            var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" };
+            writer.WriteLine("220 test");
+            var mail = new StringBuilder();
+            for (string line; (line = reader.ReadLine()) != null && !line.StartsWith("QUIT");)
+            {
+                mail.AppendLine(line);
+                if (line == "DATA")
+                {
+                    writer.WriteLine("354 go on");
+                    while ((line = reader.ReadLine()) != ".")
+                        mail.AppendLine(line);
+                    lock (Mails) Mails.Add(mail.ToString());
+                    mail.Clear();
+                }
+                writer.WriteLine("250 ok");
+            }
+            writer.WriteLine("221 bye");
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+        }
+    }
+
     /// <summary>Runs a controller's action in a request of its own: HttpContext.Current, cookies, output and Server.MapPath.</summary>
     public class TestRequest : HttpWorkerRequest
     {
@@ -131,7 +176,7 @@ namespace Tests
         public override string GetQueryString() { return query; }
         public override string GetRawUrl() { return "/?" + query; }
         public override string GetHttpVerbName() { return form == null ? "GET" : "POST"; }
-        public override string GetHttpVersion() { return "HTTP/1.1"; }
+        public override string GetHttpVersion() { return "HTTP/1.0"; }
         public override string GetRemoteAddress() { return "127.0.0.1"; }
         public override int GetRemotePort() { return 50000; }
         public override string GetLocalAddress() { return "127.0.0.1"; }

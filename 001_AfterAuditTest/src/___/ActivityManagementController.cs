@@ -638,7 +638,7 @@ namespace ActivityManage.Controllers
             {
                 memberFilter.MemberIDs.Add(MemberID);
             }
-            var members = memberService.GetMembers(memberFilter);
+            var members = memberFilter.MemberIDs.Count == 0 ? new List<MemberViewModel>() : memberService.GetMembers(memberFilter);
             if (members.Count == 0)
             {
                 result.IsSuccessful = false;
