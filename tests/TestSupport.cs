@@ -192,11 +192,11 @@ namespace Tests
         public override bool IsEntireEntityBodyIsPreloaded() { return true; }
 
         /// <summary>Runs the action as MVC selects and binds it, and returns what it wrote.</summary>
-        public static string Invoke(Controller controller, string action)
+        public string Invoke(Controller controller, string action)
         {
             Assert.True(controller.ActionInvoker.InvokeAction(controller.ControllerContext, action));
             HttpContext.Current.Response.Flush();
-            return Encoding.UTF8.GetString(((TestRequest)((IServiceProvider)HttpContext.Current).GetService(typeof(HttpWorkerRequest))).Output.ToArray());
+            return Encoding.UTF8.GetString(Output.ToArray());
         }
         public override void SendStatus(int statusCode, string statusDescription) { }
         public override void SendKnownResponseHeader(int index, string value) { }
