@@ -29,6 +29,7 @@ namespace Tests
         {
             Folder = Path.Combine(Path.GetTempPath(), "activity-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
+            TestRequest.UseAppConfig();
             AppDomain.CurrentDomain.SetData("DataDirectory", Folder + Path.DirectorySeparatorChar);
             Execute(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")));
         }
@@ -148,7 +149,7 @@ namespace Tests
         private readonly byte[] form;
         public readonly MemoryStream Output = new MemoryStream();
         private static readonly FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-        private static readonly object appConfig = ConfigurationManager.AppSettings != null ? configSystem.GetValue(null) : null;
+        private static readonly object appConfig = Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true);
 
         public TestRequest(string query, string cookie, string form)
         {
@@ -164,10 +165,15 @@ namespace Tests
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             var request = new TestRequest(query, cookie, form);
             HttpContext.Current = new HttpContext(request);
-            // System.Web puts its own configuration system in place, which finds no Web.config here: the test's App.config stays in use
-            configSystem.SetValue(null, appConfig);
+            UseAppConfig();
             controller.ControllerContext = new ControllerContext(new Context(HttpContext.Current, folder), new RouteData(), controller);
             return request;
+        }
+
+        /// <summary>System.Web puts its own configuration system in place (at its first use, in any test), which finds no Web.config here: the test's App.config stays in use.</summary>
+        public static void UseAppConfig()
+        {
+            configSystem.SetValue(null, appConfig);
         }
 
         public override string GetUriPath() { return "/"; }
