@@ -61,7 +61,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RegisterRefusesWithoutSessionOrSignInAndWhenFullOrClosed()
+        public void RegisterRefusesWithoutSessionOrSignInAndWhenFullOrClosedAndMailsOnlyWhenAsked()
         {
             Assert.Equal("請選擇場次", Register("extra", "0"));
             TestRequest.Start(controller, Folder);
@@ -72,17 +72,25 @@ namespace Tests
             Assert.Equal("已額滿", Register("Message"));
             ChangeSession(session => { session.Applications = 0; session.RegEndDate = DateTime.Now.AddDays(-2); });
             Assert.Equal("報名已截止", Register("Message"));
+            ChangeSession(session => { session.RegEndDate = DateTime.Now; session.IsSendMail = false; });
+            Assert.Equal(true, Register("Status"));
             Assert.Empty(smtp.Mails);
         }
 
         [Fact]
-        public void CreateGatherJoinsOnceWithinTheWindow()
+        public void CreateGatherJoinsTheSignedInMemberOnceWithinTheWindow()
         {
             var api = new Reading_Play_Lecture_2016.Controllers.APIController();
             var gather = AddActivity("gather", 2).Session.Single().SessionID;
-            Assert.Equal(true, Json.Get(api.CreateGather(new RegisterViewModel { SessionID = gather, MemberID = 7, IP = "127.0.0.1" }), "IsSuccessful"));
-            Assert.Equal("已參加過活動", Json.Get(api.CreateGather(new RegisterViewModel { SessionID = gather, MemberID = 7, IP = "127.0.0.1" }), "ResultMessage"));
-            Assert.Equal("該活動查詢不到", Json.Get(api.CreateGather(new RegisterViewModel { SessionID = 999, MemberID = 8, IP = "127.0.0.1" }), "ResultMessage"));
+            TestRequest.Start(api, Folder, "SessionID=" + gather, ProfileCookie(7, "王小明", "ming@example.com"));
+            Assert.False(api.ActionInvoker.InvokeAction(api.ControllerContext, "CreateGather"));
+            Assert.Equal(true, Json.Get(api.CreateGather(new RegisterViewModel { SessionID = gather, MemberID = 8, IP = "10.0.0.8" }), "IsSuccessful"));
+            var register = new ActivityService.RegisterService().GetRegisters(new RegisterFilter { SessionID = gather }).Single();
+            Assert.Equal(new object[] { 7, "127.0.0.1" }, new object[] { register.MemberID, register.IP });
+            Assert.Equal("已參加過活動", Json.Get(api.CreateGather(new RegisterViewModel { SessionID = gather }), "ResultMessage"));
+            Assert.Equal("該活動查詢不到", Json.Get(api.CreateGather(new RegisterViewModel { SessionID = 999 }), "ResultMessage"));
+            TestRequest.Start(api, Folder);
+            Assert.Equal("nologin", Json.Get(api.CreateGather(new RegisterViewModel { SessionID = gather }), "ResultMessage"));
         }
 
         [Fact]

@@ -109,6 +109,16 @@ namespace Tests
         }
 
         [Fact]
+        public void RegistrationsAtTheSameTimeGetTheirOwnNumbersAndAllCount()
+        {
+            var sessionID = AddActivity("busy", 1, 50).Session.Single().SessionID;
+            var registers = Enumerable.Range(1, 10).Select(member => NewRegister(sessionID, member)).ToList();
+            Assert.All(registers.AsParallel().WithDegreeOfParallelism(10).Select(service.CreateRegister).ToList(), result => Assert.True(result.IsSuccessful));
+            Assert.Equal(10, registers.Select(x => x.RegNO).Distinct().Count());
+            Assert.Equal(10, Applications(sessionID));
+        }
+
+        [Fact]
         public void CreateGatherChecksDuplicateAndRegistrationWindow()
         {
             var activity = AddActivity("gather", 2, 5);
@@ -159,6 +169,7 @@ namespace Tests
             AddMember(7, "王小明", "ming@example.com");
             AddMember(8, "李小華", "hua@example.com");
             AddMember(9, "陳大文", "wen@example.com");
+            Execute("update HS_MemberProfile set CreatedDate = null where MemberID = 9");
             var members = new ActivityService.MemberService().GetMembers(new MemberFilter { MemberIDs = { 7, 9 } });
             Assert.Equal(new[] { "王小明", "陳大文" }, members.OrderBy(x => x.MemberID).Select(x => x.UserName));
         }

@@ -63,6 +63,8 @@ namespace ActivityManage.Controllers
                 int imgUseType = 0;
                 foreach (var file in files)
                 {
+                    if (file == null) { imgUseType++; continue; }
+                    if (!IsImage(file)) return Json(new ResultModel { IsSuccessful = false, ResultMessage = "圖片只能是 jpg、jpeg、png、gif 或 bmp 檔" }, JsonRequestBehavior.AllowGet);
                     ActivityImageMapping imageMapping = new ActivityImageMapping();
                     imageMapping.ImageName = Path.GetFileNameWithoutExtension(file.FileName);
                     imageMapping.Extension = Path.GetExtension(file.FileName);
@@ -100,8 +102,9 @@ namespace ActivityManage.Controllers
                     {
                         newses.IsSendMail = true;
                         newses.MailSubject = string.Format("報名完成--{0}", activity.ActivityName);
+                        var emailimage = activity.ActivityImageMapping.Where(x => x.ImageUseType == 2).FirstOrDefault();
                         newses.MailContent = MailHelper.ActivityMailContent(activity.ActivityName, session.SessionName, session.Time, session.Place, session.CheckInTimeText, activity.Description, activity.Organizer,
-                            ConfigurationManager.AppSettings["ImageUrl"] + activity.ActivityImageMapping.ToList()[1].ImageFieldName + activity.ActivityImageMapping.ToList()[1].Extension);
+                            emailimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + emailimage.ImageFieldName + emailimage.Extension);
 
                     }
                     else if (activity.ActivityTypes == 2)
@@ -126,7 +129,7 @@ namespace ActivityManage.Controllers
                     if (files != null)
                     {
                         int imgUseType = 0;
-                        foreach (var file in files)
+                        foreach (var file in files.Where(x => x != null))
                         {
                             var imageMapping = activity.ActivityImageMapping.ToList()[imgUseType];
 
@@ -170,6 +173,8 @@ namespace ActivityManage.Controllers
         [HttpPost]
         public JsonResult EditActivity(ActivityViewModel activityViewModel, HttpPostedFileBase webImageFile, HttpPostedFileBase emailImageFile)
         {
+            if ((webImageFile != null && !IsImage(webImageFile)) || (emailImageFile != null && !IsImage(emailImageFile)))
+                return Json(new ResultModel { IsSuccessful = false, ResultMessage = "圖片只能是 jpg、jpeg、png、gif 或 bmp 檔" }, JsonRequestBehavior.AllowGet);
             var result = activityService.EditActivity(activityViewModel);
             if (result.IsSuccessful && activityViewModel.ActivityTypes == 1)
             {
@@ -277,6 +282,8 @@ namespace ActivityManage.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult DeleteActivity(int ActivityID)
         {
             ActivityFilter filter = new ActivityFilter();
@@ -284,6 +291,11 @@ namespace ActivityManage.Controllers
             var result = activityService.DeleteActivity(filter);
 
             return Json(result, JsonRequestBehavior.AllowGet);
+        }
+
+        private static bool IsImage(HttpPostedFileBase file)
+        {
+            return new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(Path.GetExtension(file.FileName).ToLower());
         }
         #endregion
 
@@ -411,6 +423,8 @@ namespace ActivityManage.Controllers
             ViewBag.memberID = MemberID;
             return PartialView(result);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult DeleteSession(int SessionID)
         {
             SessionFilter filter = new SessionFilter();
@@ -726,12 +740,14 @@ namespace ActivityManage.Controllers
             var registers = registerService.GetRegisters(new RegisterFilter { SessionID = SessionID });
             int MagazineToYear0_2 = 0;
             int MagazineToYear3_6 = 0;
+            int ParentingBookroom = 0;
             int Website = 0;
             int Magazine = 0;
             int LittleSunFansPage = 0;
             int CuminsFansPage = 0;
             int NoticeByOthers = 0;
             int ActiveInquiry = 0;
+            int SMSNotice = 0;
             int Other = 0;
             foreach (var item in registers)
             {
@@ -739,29 +755,35 @@ namespace ActivityManage.Controllers
                 {
                     switch (informationMapping.Information)
                     {                        
-                        case 3:
+                        case 1:
                             MagazineToYear0_2++;
                             break;
-                        case 4:
+                        case 2:
                             MagazineToYear3_6++;
                             break;
-                        case 5:
+                        case 3:
+                            ParentingBookroom++;
+                            break;
+                        case 4:
                             Website++;
                             break;
-                        case 6:
+                        case 5:
                             Magazine++;
                             break;
-                        case 7:
+                        case 6:
                             LittleSunFansPage++;
                             break;
-                        case 8:
+                        case 7:
                             CuminsFansPage++;
                             break;
-                        case 9:
+                        case 8:
                             NoticeByOthers++;
                             break;
-                        case 10:
+                        case 9:
                             ActiveInquiry++;
+                            break;
+                        case 10:
+                            SMSNotice++;
                             break;
                         case 99:
                             Other++;
@@ -769,7 +791,7 @@ namespace ActivityManage.Controllers
                     }
                 }
             }
-            int[] IdentityCountList = { MagazineToYear0_2, MagazineToYear3_6, Website, Magazine, LittleSunFansPage, CuminsFansPage, NoticeByOthers, ActiveInquiry, Other };
+            int[] IdentityCountList = { MagazineToYear0_2, MagazineToYear3_6, ParentingBookroom, Website, Magazine, LittleSunFansPage, CuminsFansPage, NoticeByOthers, ActiveInquiry, SMSNotice, Other };
             ViewBag.IdentityCountList = IdentityCountList;
             ViewBag.activityID = ActivityID;
             ViewBag.sessionID = SessionID;
@@ -778,6 +800,8 @@ namespace ActivityManage.Controllers
            
             return View();
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult EditRegisterSession(int OrgSessionID, int MemberID,int NewSessionID)
         {
             RegisterViewModel registerModel = new RegisterViewModel();
@@ -788,6 +812,8 @@ namespace ActivityManage.Controllers
             ResultModel result = registerService.EditRegisterSession(filter, registerModel);
             return Json(result, JsonRequestBehavior.AllowGet);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult DeleteRegister(int SessionID, int MemberID)
         {
             RegisterViewModel registerModel = new RegisterViewModel();

@@ -25,7 +25,7 @@ namespace ActivityService
                     SecondaryEmail = item.SecondaryEmail,
                     PrimaryEmail = item.PrimaryEmail,
                     MobilePhone = item.MobilePhone,
-                    CreatedDate = item.CreatedDate.Value
+                    CreatedDate = item.CreatedDate
                 }).ToList();
 
             }

@@ -189,6 +189,7 @@ namespace ActivityService
             try
             {
                 using (var context = new ActivityContext())
+                using (var transaction = context.Database.BeginTransaction(IsolationLevel.Serializable))
                 {
                     //新增登記資料
                     var checkRegister = context.Register.Where(x => x.MemberID == register.MemberID && x.SessionID == register.SessionID && !x.IsDelete).FirstOrDefault();
@@ -219,6 +220,7 @@ namespace ActivityService
 
 
                     context.SaveChanges();
+                    transaction.Commit();
 
                 }
             }
@@ -238,6 +240,7 @@ namespace ActivityService
             try
             {
                 using (var context = new ActivityContext())
+                using (var transaction = context.Database.BeginTransaction(IsolationLevel.Serializable))
                 {
 
                     //新增登記資料
@@ -279,6 +282,7 @@ namespace ActivityService
                     session.Applications = session.Applications + 1;
 
                     context.SaveChanges();
+                    transaction.Commit();
                 }
             }
             catch (Exception)

@@ -182,7 +182,7 @@ namespace EventRegister1.Controllers
                     {
                         result.Message = data.RegNO;
 
-                        if (sml.IsSendMail.HasValue)
+                        if (sml.IsSendMail == true)
                         {
                             try
                             {

@@ -14,14 +14,17 @@ namespace Reading_Play_Lecture_2016.Controllers
     {
         private RegisterService registerService = new RegisterService();
 
+        [HttpPost]
         public JsonResult CreateGather(RegisterViewModel registerViewModel)
         {
             ResultModel result = new ResultModel();
+            var loginuser = MemberHelper.GetMember();
+            if (loginuser == null) return Json(new ResultModel { IsSuccessful = false, ResultMessage = "nologin" }, JsonRequestBehavior.AllowGet);
             Register register = new Register();
             register.RegNO = registerViewModel.SessionID.ToString();
             register.SessionID = registerViewModel.SessionID;
-            register.MemberID = registerViewModel.MemberID;
-            register.IP = registerViewModel.IP;
+            register.MemberID = loginuser.MemberID;
+            register.IP = Request.UserHostAddress;
             register.IsDelete = false;
             register.CreateDate = DateTime.Now;
             register.IsCheckIn = false;

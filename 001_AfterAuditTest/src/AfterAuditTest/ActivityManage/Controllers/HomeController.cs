@@ -36,11 +36,12 @@ namespace ActivityManage.Controllers
                 if (adUser.UserID != 0)
                 {
                     var Ticket = new FormsAuthenticationTicket(
-                        adUser.UserID,
-                        adUser.UserRealName,
+                        1,
+                        adUser.UserID.ToString(),
                         DateTime.Now,
                         DateTime.Now.AddHours(2),
                         false,
+                        adUser.UserRealName,
                         FormsAuthentication.FormsCookiePath
                     );
                     var ticketEncrypt = FormsAuthentication.Encrypt(Ticket);

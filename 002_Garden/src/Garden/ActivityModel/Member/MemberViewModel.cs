@@ -9,6 +9,6 @@ namespace ActivityModel.Member
         public string PrimaryEmail { get; set; }
         public string SecondaryEmail { get; set; }
         public string MobilePhone { get; set; }
-        public DateTime CreatedDate { get; set; }
+        public DateTime? CreatedDate { get; set; }
     }
 }
