@@ -6,12 +6,12 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
-BACK=$ROOT/001_AfterAuditTest/src/AfterAuditTest/ActivityManage
-PUBLIC=$ROOT/005_ReadingPlayLecture2016/src/Reading-Play-Lecture-2016
+BACK=$ROOT/ActivityManage
+PUBLIC=$ROOT/Reading-Play-Lecture-2016
 
 dotnet build ActivityRegistration.slnx
 mkdir -p data/uploads data/nginx/logs "$BACK/App_Data" "$PUBLIC/App_Data"
-[ -f data/activity.db ] || sqlite3 data/activity.db < 002_Garden/schema.sql
+[ -f data/activity.db ] || sqlite3 data/activity.db < ActivityModel/schema.sql
 
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; wait; exit 0' INT TERM

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>A fresh database from 002_Garden/schema.sql for each test, in a folder of its own.</summary>
+    /// <summary>A fresh database from ActivityModel/schema.sql for each test, in a folder of its own.</summary>
     public abstract class DatabaseTest
     {
         protected readonly string Folder;

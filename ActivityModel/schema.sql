@@ -1,5 +1,5 @@
 -- Schema of the activity database (ActivityContext, MemberContext and the raw SQL of Activity.Service.MemberService).
--- Run once on an empty SQLite file: sqlite3 activity.db < 002_Garden/schema.sql
+-- Run once on an empty SQLite file: sqlite3 activity.db < ActivityModel/schema.sql
 CREATE TABLE IF NOT EXISTS Activity (
     ActivityID INTEGER PRIMARY KEY,
     ActivityName nvarchar(500) NOT NULL,
