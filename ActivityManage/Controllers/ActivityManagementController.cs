@@ -2,6 +2,7 @@ using ActivityManage.Helper;
 using ActivityManage.Helper.FTPHelper;
 using ActivityModel.Activity;
 using ActivityModel.Base;
+using ActivityModel.Enum;
 using ActivityModel.Member;
 using Kendo.Mvc.Extensions;
 using Kendo.Mvc.UI;
@@ -58,7 +59,7 @@ namespace ActivityManage.Controllers
             activity.IsDelete = false;
             activity.ActivityTypes = activityViewModel.ActivityTypes;
 
-            if (files != null&& activity.ActivityTypes==1)
+            if (files != null&& activity.ActivityTypes == (int)ActivityTypeEnum.Register)
             {
                 int imgUseType = 0;
                 foreach (var file in files)
@@ -75,11 +76,11 @@ namespace ActivityManage.Controllers
                     imageMapping.IsShow = true;
                     if (imgUseType == 0)
                     {
-                        imageMapping.ImageUseType = 1;
+                        imageMapping.ImageUseType = (int)ImageUseTypeEnum.WebImage;
                     }
                     else if (imgUseType == 1)
                     {
-                        imageMapping.ImageUseType = 2;
+                        imageMapping.ImageUseType = (int)ImageUseTypeEnum.EmailImage;
                     }
                     imgUseType++;
                     activity.ActivityImageMapping.Add(imageMapping);
@@ -98,16 +99,16 @@ namespace ActivityManage.Controllers
                     newses.Description = null;
                     newses.RegStartDate = session.RegStartDate;
                     newses.RegEndDate = session.RegEndDate;
-                    if (activity.ActivityTypes == 1)
+                    if (activity.ActivityTypes == (int)ActivityTypeEnum.Register)
                     {
                         newses.IsSendMail = true;
                         newses.MailSubject = string.Format("報名完成--{0}", activity.ActivityName);
-                        var emailimage = activity.ActivityImageMapping.Where(x => x.ImageUseType == 2).FirstOrDefault();
+                        var emailimage = activity.ActivityImageMapping.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage).FirstOrDefault();
                         newses.MailContent = MailHelper.ActivityMailContent(activity.ActivityName, session.SessionName, session.Time, session.Place, session.CheckInTimeText, activity.Description, activity.Organizer,
                             emailimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + emailimage.ImageFieldName + emailimage.Extension);
 
                     }
-                    else if (activity.ActivityTypes == 2)
+                    else if (activity.ActivityTypes == (int)ActivityTypeEnum.GatherList)
                     {
                         newses.IsSendMail = false;
                         newses.MailSubject = null;
@@ -122,7 +123,7 @@ namespace ActivityManage.Controllers
             }
             var result = activityService.CreateActivity(activity);
             
-            if (result.IsSuccessful && activity.ActivityTypes == 1)
+            if (result.IsSuccessful && activity.ActivityTypes == (int)ActivityTypeEnum.Register)
             {
                 try
                 {
@@ -161,10 +162,10 @@ namespace ActivityManage.Controllers
             ActivityFilter filter = new ActivityFilter();
             filter.ActivityID = ActivityID;
             var result = activityService.GetActivities(filter).FirstOrDefault();
-            if (result.ActivityTypes == 1)
+            if (result.ActivityTypes == (int)ActivityTypeEnum.Register)
             {
-                var webimage = result.ActivityImageMappings.Where(x => x.ImageUseType == 1 && x.IsShow && x.IsDelete == false).FirstOrDefault();
-                var emailimage = result.ActivityImageMappings.Where(x => x.ImageUseType == 2 && x.IsShow && x.IsDelete == false).FirstOrDefault();
+                var webimage = result.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.WebImage && x.IsShow && x.IsDelete == false).FirstOrDefault();
+                var emailimage = result.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage && x.IsShow && x.IsDelete == false).FirstOrDefault();
                 ViewBag.webImageUrl= webimage != null ? ConfigurationManager.AppSettings["ImageUrl"] + webimage.ImageFieldName + webimage.Extension : "";
                 ViewBag.emailImageUrl = emailimage != null ? ConfigurationManager.AppSettings["ImageUrl"] + emailimage.ImageFieldName + emailimage.Extension : "";                
             }
@@ -176,15 +177,15 @@ namespace ActivityManage.Controllers
             if ((webImageFile != null && !IsImage(webImageFile)) || (emailImageFile != null && !IsImage(emailImageFile)))
                 return Json(new ResultModel { IsSuccessful = false, ResultMessage = "圖片只能是 jpg、jpeg、png、gif 或 bmp 檔" }, JsonRequestBehavior.AllowGet);
             var result = activityService.EditActivity(activityViewModel);
-            if (result.IsSuccessful && activityViewModel.ActivityTypes == 1)
+            if (result.IsSuccessful && activityViewModel.ActivityTypes == (int)ActivityTypeEnum.Register)
             {
                 if (webImageFile != null)
                 {
-                    result = activityService.DeleteActivityImages(new ActivityFilter { ActivityID = activityViewModel.ActivityID, ImageUseType = 1 });
+                    result = activityService.DeleteActivityImages(new ActivityFilter { ActivityID = activityViewModel.ActivityID, ImageUseType = (int)ImageUseTypeEnum.WebImage });
                     if (result.IsSuccessful)
                     {
                         ActivityImageMapping imageMapping = new ActivityImageMapping();
-                        imageMapping.ImageUseType = 1;
+                        imageMapping.ImageUseType = (int)ImageUseTypeEnum.WebImage;
                         imageMapping.ImageName = Path.GetFileNameWithoutExtension(webImageFile.FileName);
                         imageMapping.Extension = Path.GetExtension(webImageFile.FileName);
                         imageMapping.ImageFieldName = Guid.NewGuid();
@@ -212,11 +213,11 @@ namespace ActivityManage.Controllers
                 }
                 if (emailImageFile != null)
                 {
-                    result = activityService.DeleteActivityImages(new ActivityFilter { ActivityID = activityViewModel.ActivityID, ImageUseType = 2 });
+                    result = activityService.DeleteActivityImages(new ActivityFilter { ActivityID = activityViewModel.ActivityID, ImageUseType = (int)ImageUseTypeEnum.EmailImage });
                     if (result.IsSuccessful)
                     {
                         ActivityImageMapping imageMapping = new ActivityImageMapping();
-                        imageMapping.ImageUseType = 2;
+                        imageMapping.ImageUseType = (int)ImageUseTypeEnum.EmailImage;
                         imageMapping.ImageName = Path.GetFileNameWithoutExtension(emailImageFile.FileName);
                         imageMapping.Extension = Path.GetExtension(emailImageFile.FileName);
                         imageMapping.ImageFieldName = Guid.NewGuid();
@@ -330,7 +331,7 @@ namespace ActivityManage.Controllers
         public JsonResult EditSession(SessionViewModel model, int ActivityTypes)
         {
             ResultModel result = new ResultModel();
-            if (ActivityTypes == 1)
+            if (ActivityTypes == (int)ActivityTypeEnum.Register)
             {
 
 
@@ -344,14 +345,14 @@ namespace ActivityManage.Controllers
                     return Json(result, JsonRequestBehavior.AllowGet);
                 }
 
-                var webimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == 2).FirstOrDefault();
+                var webimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage).FirstOrDefault();
                 string imgUrl = webimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + webimage.ImageFieldName + webimage.Extension;
                 model.IsSendMail = true;
                 model.MailSubject = string.Format("報名完成--{0}", activity.ActivityName);
                 model.MailContent = MailHelper.ActivityMailContent(activity.ActivityName, model.SessionName, model.Time, model.Place, model.CheckInTimeText, activity.Description, activity.Organizer, imgUrl);
   
             }
-            else if (ActivityTypes == 2)
+            else if (ActivityTypes == (int)ActivityTypeEnum.GatherList)
             {
                 model.IsSendMail = false;
                 model.MailSubject = null;
@@ -389,7 +390,7 @@ namespace ActivityManage.Controllers
                 Limit = model.Limit,
             };
             ResultModel result = new ResultModel();
-            if (ActivityTypes == 1)
+            if (ActivityTypes == (int)ActivityTypeEnum.Register)
             {
                 ActivityFilter filter = new ActivityFilter();
                 filter.ActivityID = model.ActivityID;
@@ -400,13 +401,13 @@ namespace ActivityManage.Controllers
                     result.ResultMessage = "撈取活動發生錯誤";
                     return Json(result, JsonRequestBehavior.AllowGet);
                 }
-                var webimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == 2).FirstOrDefault();
+                var webimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage).FirstOrDefault();
                 string imgUrl = webimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + webimage.ImageFieldName + webimage.Extension;
                 session.IsSendMail = true;
                 session.MailSubject = string.Format("報名完成--{0}", activity.ActivityName);
                 session.MailContent = MailHelper.ActivityMailContent(activity.ActivityName, model.SessionName, model.Time, model.Place, model.CheckInTimeText, activity.Description, activity.Organizer, imgUrl);
             }
-            else if (ActivityTypes == 2)
+            else if (ActivityTypes == (int)ActivityTypeEnum.GatherList)
             {
                 session.IsSendMail = false;
                 session.MailSubject = null;
@@ -535,22 +536,22 @@ namespace ActivityManage.Controllers
                     {
                         switch (identity.Identity)
                         {
-                            case 1:
+                            case (int)IdentityEnum.ParentChildMember:
                                 RegisterIdentityMemo += "親子館會員`";
                                 break;
-                            case 2:
+                            case (int)IdentityEnum.ParentChildClassroomStudent:
                                 RegisterIdentityMemo += "親子教室學員`";
                                 break;
-                            case 3:
+                            case (int)IdentityEnum.LittleSunMagazineSubscriber:
                                 RegisterIdentityMemo += "小太陽雜誌訂戶`";
                                 break;
-                            case 4:
+                            case (int)IdentityEnum.StudyVIPMember:
                                 RegisterIdentityMemo += "書房VIP會員`";
                                 break;
-                            case 5:
+                            case (int)IdentityEnum.KIMYMMember:
                                 RegisterIdentityMemo += "樂育相關網站會員`";
                                 break;
-                            case 99:
+                            case (int)IdentityEnum.Other:
                                 RegisterIdentityMemo += "以上皆非`";
                                 break;
                             default:
@@ -576,37 +577,37 @@ namespace ActivityManage.Controllers
                     {                        
                         switch (infomation.Information)
                         {                          
-                            case 1:
+                            case (int)InformationEnum.LittleSunChildrenMagazineOneToThree:
                                 RegisterInformationMemo += "小太陽雜誌1-3歲`";
                                 break;
-                            case 2:
+                            case (int)InformationEnum.LittleSunChildrenMagazineFourToSeven:
                                 RegisterInformationMemo += "小太陽雜誌4-7歲`";
                                 break;
-                            case 3:
+                            case (int)InformationEnum.PrilenorParentingStudy:
                                 RegisterInformationMemo += "樂育親子書房`";
                                 break;
-                            case 4:
+                            case (int)InformationEnum.KIMY:
                                 RegisterInformationMemo += "樂育相關網站`";
                                 break;
-                            case 5:
+                            case (int)InformationEnum.EPaper:
                                 RegisterInformationMemo += "電子報`";
                                 break;
-                            case 6:
+                            case (int)InformationEnum.PrilenorXiaoSunFans:
                                 RegisterInformationMemo += "樂育小太陽粉絲團`";
                                 break;
-                            case 7:
+                            case (int)InformationEnum.KIMYFans:
                                 RegisterInformationMemo += "樂育奇蜜粉絲團`";
                                 break;
-                            case 8:
+                            case (int)InformationEnum.InformOthers:
                                 RegisterInformationMemo += "他人告知`";
                                 break;
-                            case 9:
+                            case (int)InformationEnum.PeopleASk:
                                 RegisterInformationMemo += "主動詢問`";
                                 break;
-                            case 10:
+                            case (int)InformationEnum.SMS:
                                 RegisterInformationMemo += "簡訊通知`";
                                 break;
-                            case 99:
+                            case (int)InformationEnum.Other:
                                 RegisterInformationMemo += "其他`";
                                 InformationOtherMemo += infomation.OthrtInformation;
                                 break;
@@ -706,22 +707,22 @@ namespace ActivityManage.Controllers
                 {                   
                     switch (identity.Identity)
                     {
-                        case 1:
+                        case (int)IdentityEnum.ParentChildMember:
                             ParentChild++;
                             break;
-                        case 2:
+                        case (int)IdentityEnum.ParentChildClassroomStudent:
                             ParentingClassroom++;
                             break;
-                        case 3:
+                        case (int)IdentityEnum.LittleSunMagazineSubscriber:
                             LittleSunMagazine++;
                             break;
-                        case 4:
+                        case (int)IdentityEnum.StudyVIPMember:
                             BookroomVIP++;
                             break;
-                        case 5:
+                        case (int)IdentityEnum.KIMYMMember:
                             ISunlandArticle++;
                             break;
-                        case 99:
+                        case (int)IdentityEnum.Other:
                             Other++;
                             break;                       
                     }
@@ -755,37 +756,37 @@ namespace ActivityManage.Controllers
                 {
                     switch (informationMapping.Information)
                     {                        
-                        case 1:
+                        case (int)InformationEnum.LittleSunChildrenMagazineOneToThree:
                             MagazineToYear0_2++;
                             break;
-                        case 2:
+                        case (int)InformationEnum.LittleSunChildrenMagazineFourToSeven:
                             MagazineToYear3_6++;
                             break;
-                        case 3:
+                        case (int)InformationEnum.PrilenorParentingStudy:
                             ParentingBookroom++;
                             break;
-                        case 4:
+                        case (int)InformationEnum.KIMY:
                             Website++;
                             break;
-                        case 5:
+                        case (int)InformationEnum.EPaper:
                             Magazine++;
                             break;
-                        case 6:
+                        case (int)InformationEnum.PrilenorXiaoSunFans:
                             LittleSunFansPage++;
                             break;
-                        case 7:
+                        case (int)InformationEnum.KIMYFans:
                             CuminsFansPage++;
                             break;
-                        case 8:
+                        case (int)InformationEnum.InformOthers:
                             NoticeByOthers++;
                             break;
-                        case 9:
+                        case (int)InformationEnum.PeopleASk:
                             ActiveInquiry++;
                             break;
-                        case 10:
+                        case (int)InformationEnum.SMS:
                             SMSNotice++;
                             break;
-                        case 99:
+                        case (int)InformationEnum.Other:
                             Other++;
                             break;                        
                     }

@@ -8,6 +8,7 @@ using Activity.Service;
 using ActivityManage.Helper;
 using ActivityModel.Activity;
 using ActivityModel.Base;
+using ActivityModel.Enum;
 using ActivityService;
 using Elmah;
 using EventRegister1.Utility;
@@ -151,7 +152,7 @@ namespace EventRegister1.Controllers
                         List<RegisterSourceOfInformationMapping> li = new List<RegisterSourceOfInformationMapping>();
                         foreach (var i in Source)
                         {
-                            if (Convert.ToInt32(i) != 99)
+                            if (Convert.ToInt32(i) != (int)InformationEnum.Other)
                             {
                                 RegisterSourceOfInformationMapping model = new RegisterSourceOfInformationMapping
                                 {
