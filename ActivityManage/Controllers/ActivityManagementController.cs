@@ -345,8 +345,8 @@ namespace ActivityManage.Controllers
                     return Json(result, JsonRequestBehavior.AllowGet);
                 }
 
-                var webimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage).FirstOrDefault();
-                string imgUrl = webimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + webimage.ImageFieldName + webimage.Extension;
+                var emailimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage).FirstOrDefault();
+                string imgUrl = emailimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + emailimage.ImageFieldName + emailimage.Extension;
                 model.IsSendMail = true;
                 model.MailSubject = string.Format("報名完成--{0}", activity.ActivityName);
                 model.MailContent = MailHelper.ActivityMailContent(activity.ActivityName, model.SessionName, model.Time, model.Place, model.CheckInTimeText, activity.Description, activity.Organizer, imgUrl);
@@ -401,8 +401,8 @@ namespace ActivityManage.Controllers
                     result.ResultMessage = "撈取活動發生錯誤";
                     return Json(result, JsonRequestBehavior.AllowGet);
                 }
-                var webimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage).FirstOrDefault();
-                string imgUrl = webimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + webimage.ImageFieldName + webimage.Extension;
+                var emailimage = activity.ActivityImageMappings.Where(x => x.ImageUseType == (int)ImageUseTypeEnum.EmailImage).FirstOrDefault();
+                string imgUrl = emailimage == null ? "" : ConfigurationManager.AppSettings["ImageUrl"] + emailimage.ImageFieldName + emailimage.Extension;
                 session.IsSendMail = true;
                 session.MailSubject = string.Format("報名完成--{0}", activity.ActivityName);
                 session.MailContent = MailHelper.ActivityMailContent(activity.ActivityName, model.SessionName, model.Time, model.Place, model.CheckInTimeText, activity.Description, activity.Organizer, imgUrl);
@@ -792,8 +792,8 @@ namespace ActivityManage.Controllers
                     }
                 }
             }
-            int[] IdentityCountList = { MagazineToYear0_2, MagazineToYear3_6, ParentingBookroom, Website, Magazine, LittleSunFansPage, CuminsFansPage, NoticeByOthers, ActiveInquiry, SMSNotice, Other };
-            ViewBag.IdentityCountList = IdentityCountList;
+            int[] InformationCountList = { MagazineToYear0_2, MagazineToYear3_6, ParentingBookroom, Website, Magazine, LittleSunFansPage, CuminsFansPage, NoticeByOthers, ActiveInquiry, SMSNotice, Other };
+            ViewBag.InformationCountList = InformationCountList;
             ViewBag.activityID = ActivityID;
             ViewBag.sessionID = SessionID;
             ViewBag.sessionName = SessionName;
