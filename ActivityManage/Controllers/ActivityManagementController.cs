@@ -473,9 +473,7 @@ namespace ActivityManage.Controllers
                 }
             }
             DataSourceResult result = registers.ToDataSourceResult(request);
-            JsonResult json = Json(result, JsonRequestBehavior.AllowGet);
-      
-            return json;
+            return Json(result, JsonRequestBehavior.AllowGet);
         }
         public void Excel_Export_Save(int SessionID,string SessionName)
         {

@@ -86,7 +86,7 @@ namespace JalveRen.SMS
                     postData["direct"] = "1";
 
                 byte[] responsebytes = client.UploadValues(url, postData);
-                string responsebody = (System.Text.Encoding.UTF8.GetString(responsebytes));
+                string responsebody = System.Text.Encoding.UTF8.GetString(responsebytes);
 
                 if (responsebody.Contains("success"))
                     return true;

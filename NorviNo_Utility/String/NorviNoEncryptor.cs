@@ -29,7 +29,7 @@ namespace JalveRen.String
             byte[] passwordBytes = Encoding.UTF8.GetBytes(string_pwd);
 
             // Hash the password with MD5
-            MD5CryptoServiceProvider MD5Hash = new MD5CryptoServiceProvider(); ;
+            MD5CryptoServiceProvider MD5Hash = new MD5CryptoServiceProvider();
             passwordBytes = MD5Hash.ComputeHash(passwordBytes);
 
             byte[] bytesEncrypted = new RijndaelManaged().CreateEncryptor(passwordBytes, passwordBytes).TransformFinalBlock(bytesToBeEncrypted, 0, bytesToBeEncrypted.Length);
@@ -54,7 +54,7 @@ namespace JalveRen.String
                 byte[] passwordBytes = Encoding.UTF8.GetBytes(string_pwd);
 
                 // Hash the password with MD5
-                MD5CryptoServiceProvider MD5Hash = new MD5CryptoServiceProvider(); ;
+                MD5CryptoServiceProvider MD5Hash = new MD5CryptoServiceProvider();
                 passwordBytes = MD5Hash.ComputeHash(passwordBytes);
 
                 byte[] bytesDecrypted = new RijndaelManaged().CreateDecryptor(passwordBytes, passwordBytes).TransformFinalBlock(bytesToBeDecrypted, 0, bytesToBeDecrypted.Length);

@@ -63,9 +63,8 @@ namespace Activity.Service
         {
 
             if (myCookie == null) { return ""; }
-            var s = myCookie.Value;
             string result = string.Empty;
-            string[] strAry = s.Split('&');
+            string[] strAry = myCookie.Value.Split('&');
 
             switch (name)
             {

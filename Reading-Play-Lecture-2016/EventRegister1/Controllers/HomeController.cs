@@ -89,11 +89,11 @@ namespace EventRegister1.Controllers
 
             if (SessionID == 0) return Json(new { success = false, extra = "請選擇場次" }, JsonRequestBehavior.AllowGet);
 
-            if (string.IsNullOrEmpty(Convert.ToString(collection["Capacity"]))) {
+            if (string.IsNullOrEmpty(collection["Capacity"])) {
                 return Json(new { success = false, extra = "請選擇身份" }, JsonRequestBehavior.AllowGet);
             }
 
-            if (string.IsNullOrEmpty(Convert.ToString(collection["Source"])))
+            if (string.IsNullOrEmpty(collection["Source"]))
             {
                 return Json(new { success = false, extra = "請選擇消息來源" }, JsonRequestBehavior.AllowGet);
             }
